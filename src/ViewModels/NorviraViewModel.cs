@@ -1,0 +1,9 @@
+namespace LookupsMobileAppV2.ViewModels;
+
+public class NorviraViewModel : BaseViewModel
+{
+    public NorviraViewModel()
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using LookupsMobileAppV2.Interfaces;
+
+namespace LookupsMobileAppV2.Views;
+
+public partial class DetailsPage : ContentPage, ISearchBarEntry
+{	
+	public DetailsPage()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,147 @@
+using CommunityToolkit.Mvvm.Input;
+using LookupsMobileAppV2.Interfaces;
+using LookupsMobileAppV2.Models;
+using LookupsMobileAppV2.Pages.ViewModels;
+using Microsoft.Maui.Controls.Shapes;
+using static LookupsMobileAppV2.Helpers.AppHelper;
+
+namespace LookupsMobileAppV2.Views;
+
+public partial class ResultsPage : ContentPage, ISearchBarEntry
+{
+    private readonly IPopupService _popupService;
+    private readonly IContentPageNavigationService _navigationService;
+
+    public ResultsPage()
+    {
+        InitializeComponent();
+        IsKeyboardSearch = false;
+        var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
+        BindingContext = viewModel;
+        _popupService = App.Current.Handler.MauiContext.Services.GetService<IPopupService>();
+        _navigationService = App.Current.Handler.MauiContext.Services.GetService<IContentPageNavigationService>();
+        // A constructor cannot await, so the task is discarded; failures are handled inside the
+        // method.
+        _ = LoadSearchResultsAsync();
+    }
+
+    public async Task LoadSearchResultsAsync()
+    {
+        try
+        {
+            var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
+            // Both searches run concurrently; if either throws, the catch retries only the lookup
+            // search, so feature results may stay empty.
+            await Task.WhenAll(viewModel.ExecuteFeatureSearch(), viewModel.LookupResultSearchAsync());
+            BindingContext = viewModel;
+            // The list binds to SearchItem, not the page view model, and is set only after both
+            // searches finish.
+            ResultCollectionView.BindingContext = viewModel.SearchItem;
+        }
+        catch (Exception exc)
+        {
+            //try reload
+            var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
+            await viewModel.LookupResultSearchAsync();
+            BindingContext = viewModel;
+            ResultCollectionView.BindingContext = viewModel.SearchItem;
+
+            Console.WriteLine($"Error: {exc.Message}");
+
+        }
+    }
+
+    public void UpdateTypePicker()
+    {
+        MainThread.BeginInvokeOnMainThread(() => { });
+
+    }
+
+    private void Label_LongPressed(object sender, EventArgs e)
+    {
+        // Non-Label senders and null text are skipped; empty text is still copied.
+        if ((sender as Label)?.Text != null)
+            Copy((sender as Label).Text);
+    }
+
+    private async void Copy(string txt)
+    {
+        await Clipboard.Default.SetTextAsync($"{txt}");
+
+    }
+
+    private void CollectionView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        // Clearing the selection removes the highlight and lets the same item be tapped again.
+        if (sender is CollectionView collectionView)
+            collectionView.SelectedItem = null;
+    }
+
+    protected override bool OnBackButtonPressed()
+    {
+        _navigationService.GoBack(null, false);
+        // Returning true suppresses the default back handling so navigation goes only through the
+        // navigation service.
+        return true;
+    }
+
+    private DataTemplate CreateInCardItemTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            var dataLabel = new Label
+            {
+                Style = FindStyle("ItemLabelStyle")
+            };
+            // Row 0 holds the label and row 1 the divider, so the label sits above the line.
+            Grid.SetRow(dataLabel, 0);
+            dataLabel.SetBinding(Label.TextProperty, nameof(Item.Data));
+
+            var line = new Line
+            {
+                Style = FindStyle("LineTheme"),
+                X1 = 0,
+                X2 = 200,
+                Y1 = 0,
+                Y2 = 0
+            };
+            Grid.SetRow(line, 1);
+
+            var grid = new Grid
+            {
+                RowSpacing = 6,
+                RowDefinitions =
+                {
+                    new RowDefinition(GridLength.Auto),
+                    new RowDefinition(GridLength.Auto)
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition()
+                }
+            };
+            grid.Children.Add(dataLabel);
+            grid.Children.Add(line);
+
+            var layout = new VerticalStackLayout
+            {
+                Margin = new Thickness(0, 6, 0, 0)
+            };
+            // The whole item is hidden when InCardBool is false.
+            layout.SetBinding(VisualElement.IsVisibleProperty, nameof(Item.InCardBool));
+            layout.Children.Add(grid);
+            return layout;
+        });
+    }
+
+    private Style FindStyle(string key)
+    {
+        // Page resources take precedence over application resources; returns null when neither has
+        // the key or the value isn't a Style.
+        if (Resources.TryGetValue(key, out var value))
+            return value as Style;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value as Style;
+        return null;
+    }
+}

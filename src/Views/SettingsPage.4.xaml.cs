@@ -1,0 +1,30 @@
+using LookupsMobileAppV2.Resources.FontAwesomeResource;
+using LookupsMobileAppV2.Utils;
+using LookupsMobileAppV2.ViewModels;
+
+namespace LookupsMobileAppV2.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class SettingsPage : ContentPage
+{
+    #region Public Properties
+
+    #endregion
+
+    #region Constructors
+
+    public SettingsPage()
+    {           
+        InitializeComponent();  
+    }  
+
+    #endregion
+
+    #region Private Methods
+
+    #endregion
+
+    #region Public Methods
+
+    #endregion
+}
