@@ -27,8 +27,8 @@ namespace LookupsMobileAppV2.ViewModels
         private bool viewResultsDescription;
 
         /// <summary>
-        /// Both fields start at double.MinValue, which is outside the valid ranges, so OpenMapApp
-        /// rejects the location unless an item supplied coordinates.
+        /// Both fields start at double.MinValue, which is outside the valid ranges; the constructor
+        /// leaves the last item's coordinates in them.
         /// </summary>
         private readonly double latitude;
 
@@ -86,9 +86,8 @@ namespace LookupsMobileAppV2.ViewModels
                         // map link.
                         string[] mapVals = mapInfo.Split(':');
 
-                        // This writes into the shared fields, so the last item with MapInfo sets
-                        // the location used for every map launch. TryParse sets a field to 0 when
-                        // it fails.
+                        // This writes into the shared fields. TryParse sets a field to 0 when it
+                        // fails.
                         item.CanLinkToMap = double.TryParse(mapVals[1], out latitude) && double.TryParse(mapVals[2], out longitude);
                     }
                     catch (Exception)
@@ -200,8 +199,11 @@ namespace LookupsMobileAppV2.ViewModels
             {
                 string[] coords = mapInfo.Split(':');
 
-                // The checked coordinates are the shared fields, not this item's MapInfo. The
-                // double.MinValue starting value fails this test.
+                // The checked coordinates are this item's own; a field that does not parse throws.
+                double latitude = double.Parse(coords[1]);
+
+                double longitude = double.Parse(coords[2]);
+
                 if (latitude >= -90 && latitude <= 90 && longitude >= -180 && longitude <= 180)
                 {
                     Microsoft.Maui.Devices.Sensors.Location location = new Microsoft.Maui.Devices.Sensors.Location(latitude, longitude);

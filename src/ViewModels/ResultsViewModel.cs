@@ -254,6 +254,7 @@ namespace LookupsMobileAppV2.ViewModels
                     {
                         var cv = this.CategoryRecords[k];
                         tempRecords.Add(cv);
+                        this.GroupedRecords.Add(new RecordGroup(k, [cv]));
                         this.ShareIsVisible = true;
                     }
 

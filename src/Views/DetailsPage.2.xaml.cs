@@ -6,7 +6,7 @@ namespace LookupsMobileAppV2.Views;
 
 public partial class DetailsPage : ContentPage, ISearchBarEntry
 {
-    private static DataTemplate CreateItemTemplate()
+    private static DataTemplate CreateItemDetailsTemplate()
     {
         return new DataTemplate(() =>
         {

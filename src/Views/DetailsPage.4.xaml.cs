@@ -4,8 +4,4 @@ namespace LookupsMobileAppV2.Views;
 
 public partial class DetailsPage : ContentPage, ISearchBarEntry
 {	
-	public DetailsPage()
-	{
-		InitializeComponent();
-	}
 }

@@ -6,7 +6,7 @@ namespace LookupsMobileAppV2.Views;
 
 public partial class DetailsPage : ContentPage, Interfaces.ISearchBarEntry
 {
-    DataTemplate CreateItemTemplate()
+    DataTemplate CreateLinkItemTemplate()
     {
         return new DataTemplate(() =>
         {
@@ -45,7 +45,7 @@ public partial class DetailsPage : ContentPage, Interfaces.ISearchBarEntry
             var tapGesture = new TapGestureRecognizer();
             tapGesture.SetBinding(
                 TapGestureRecognizer.CommandProperty,
-                static (DetailsViewModel viewModel) => viewModel.LookupItemInWebpageCommand,
+                static (DetailsViewModel viewModel) => (System.Windows.Input.ICommand)viewModel.LookupItemInWebpageCommand,
                 source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(DetailsViewModel)));
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, static (Item item) => item.URI);
             label.GestureRecognizers.Add(tapGesture);

@@ -9,7 +9,7 @@ namespace LookupsMobileAppV2.Views
         public bool CheckFocus = false;
         public string SearchText { get; set; }
 
-        private DataTemplate CreateItemTemplate()
+        private DataTemplate CreateDataItemTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using LookupsMobileAppV2.Dependencies;
 using LookupsMobileAppV2.Interfaces;
 using LookupsMobileAppV2.Models;
 using LookupsMobileAppV2.ViewModels;

@@ -126,15 +126,6 @@ public partial class DetailsPage : ContentPage, LookupsMobileAppV2.Interfaces.IS
         return new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(DetailsViewModel));
     }
 
-    private object FindResource(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-            return value;
-        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-            return value;
-        return null;
-    }
-
     private static BindingBase CreateThemeBinding(object target, BindableProperty property, object light, object dark)
     {
         var extension = new AppThemeBindingExtension { Light = light, Dark = dark };

@@ -8,9 +8,13 @@ public partial class DetailsPage : ContentPage, ISearchBarEntry
 {
     private DetailsViewModel? detailsViewModel;
 
+    // The page's search entry
+    private Entry LookupItemEntry => searchBar;
+
     public DetailsPage(DetailsViewModel vm)
 	{
 		InitializeComponent();
+        searchHistoryList.ItemTemplate = LoadDataTemplate(this, null);
         BindingContext = vm;
         detailsViewModel = vm;
         clearBtn.IsVisible = searchBar.Text != string.Empty;

@@ -10,27 +10,6 @@ namespace LookupsMobileAppV2.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResultsPage : ContentPage, ISearchBarEntry
     {
-        #region Constructors 
-
-        public ResultsPage()
-        {
-            BindingContext = vm = GlobalMethods.GetScopedService<ResultsViewModel>();
-            InitializeComponent();
-            GlobalMethods.SetSelectedMap(MapTypes.Roads);
-
-
-            
-            /*  Initialize the ObservableCollections. This is the datasource for the CollectionViews this page will display */
-            Records = new ObservableCollection<LookupsRecord>();
-
-            WeakReferenceMessenger.Default.Register<string, string>(this, nameof(AppConstants.EntryFocusedEventArgs).ToString(), (recipient, entryFocusEventMessage) =>
-            {
-                UpdateEntryValue(entryFocusEventMessage);
-            });
-        }
-
-        #endregion //Constructors
-
         #region Methods
 
         /*  Builds the list of records shown while the response is good. Each row uses the resultsContent template */

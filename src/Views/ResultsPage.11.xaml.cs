@@ -1,8 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
-using LookupsMobileAppV2.Helpers;
-using LookupsMobileAppV2.LookupExtensions;
 using LookupsMobileAppV2.Interfaces;
-using LookupsMobileAppV2.Messages;
 using LookupsMobileAppV2.Models;
 using Microsoft.Extensions.DependencyInjection;
 using LookupsMobileAppV2.Services;

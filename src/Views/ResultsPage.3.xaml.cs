@@ -39,11 +39,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 
         BindingContext = this;
         collectionView.ItemsSource = ResultsPage.FilteredTable;
-    }
-
-    protected override void OnAppearing()
-    {
-        base.OnAppearing();
+        FilteredTable_CollectionChanged(FilteredTable, null);
     }
 
     /// <summary>
@@ -93,7 +89,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 
         if (NetworkCheck.StatusWalk() == true)
         {
-            if ((select.FirstOrDefault() as Item)?.InCardBool == false || (select.FirstOrDefault() as Item)?.InCardBool == true)
+            if ((select.FirstOrDefault() as Item)?.InCardBool == true)
             {
                 CardButton.ImageSource = $"cardchecked.png";
             }
@@ -103,6 +99,10 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         {
             CardButton.ImageSource = $"cardb.png";
         }
+
+        // Clearing the selection removes the highlight and lets the same item be tapped again.
+        if (sender is CollectionView collectionView)
+            collectionView.SelectedItem = null;
     }
 
     private void GridPageSetup(string label, int i)
@@ -129,7 +129,8 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         else
         {
             // Only this branch records the row; the back button resets it to -1.
-            CurrentTableRow = filterCheck;
+            CurrentTableRow = filterCheck + 1;
+            InCard = FilteredTable[filterCheck].InCardBool;
             AnatomyName.Text = FilteredTable[filterCheck].Name;
             AnatomyInfo.Text = FilteredTable[filterCheck].Data;
             if (FilteredTable[filterCheck].InCardBool == false)
@@ -161,7 +162,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             return;
         }
 
-        // The static InCard flag blocks adding while set, whichever item is shown.
+        // InCard holds whether the item shown is already on the card.
         if (InCard == true)
         {
             await DisplayAlertAsync(
@@ -210,6 +211,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             "When you are ready to send, go to 'Send Virtual Post Card' and include any extra information you wish to send.";
 
         CardButton.ImageSource = $"cardchecked.png";
+        InCard = true;
     }
 
     private async void OnToggleButtonClicked(object? sender, EventArgs? e)

@@ -1,56 +1,12 @@
 using CommunityToolkit.Mvvm.Input;
 using LookupsMobileAppV2.Interfaces;
 using LookupsMobileAppV2.Models;
-using LookupsMobileAppV2.Pages.ViewModels;
 using Microsoft.Maui.Controls.Shapes;
-using static LookupsMobileAppV2.Helpers.AppHelper;
 
 namespace LookupsMobileAppV2.Views;
 
 public partial class ResultsPage : ContentPage, ISearchBarEntry
 {
-    private readonly IPopupService _popupService;
-    private readonly IContentPageNavigationService _navigationService;
-
-    public ResultsPage()
-    {
-        InitializeComponent();
-        IsKeyboardSearch = false;
-        var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
-        BindingContext = viewModel;
-        _popupService = App.Current.Handler.MauiContext.Services.GetService<IPopupService>();
-        _navigationService = App.Current.Handler.MauiContext.Services.GetService<IContentPageNavigationService>();
-        // A constructor cannot await, so the task is discarded; failures are handled inside the
-        // method.
-        _ = LoadSearchResultsAsync();
-    }
-
-    public async Task LoadSearchResultsAsync()
-    {
-        try
-        {
-            var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
-            // Both searches run concurrently; if either throws, the catch retries only the lookup
-            // search, so feature results may stay empty.
-            await Task.WhenAll(viewModel.ExecuteFeatureSearch(), viewModel.LookupResultSearchAsync());
-            BindingContext = viewModel;
-            // The list binds to SearchItem, not the page view model, and is set only after both
-            // searches finish.
-            ResultCollectionView.BindingContext = viewModel.SearchItem;
-        }
-        catch (Exception exc)
-        {
-            //try reload
-            var viewModel = App.Current.Handler.MauiContext.Services.GetService<DetailsPageViewModel>();
-            await viewModel.LookupResultSearchAsync();
-            BindingContext = viewModel;
-            ResultCollectionView.BindingContext = viewModel.SearchItem;
-
-            Console.WriteLine($"Error: {exc.Message}");
-
-        }
-    }
-
     public void UpdateTypePicker()
     {
         MainThread.BeginInvokeOnMainThread(() => { });
@@ -68,21 +24,6 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
     {
         await Clipboard.Default.SetTextAsync($"{txt}");
 
-    }
-
-    private void CollectionView_SelectionChanged(object sender, SelectionChangedEventArgs e)
-    {
-        // Clearing the selection removes the highlight and lets the same item be tapped again.
-        if (sender is CollectionView collectionView)
-            collectionView.SelectedItem = null;
-    }
-
-    protected override bool OnBackButtonPressed()
-    {
-        _navigationService.GoBack(null, false);
-        // Returning true suppresses the default back handling so navigation goes only through the
-        // navigation service.
-        return true;
     }
 
     private DataTemplate CreateInCardItemTemplate()

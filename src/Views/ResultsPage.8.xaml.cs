@@ -7,11 +7,6 @@ namespace LookupsMobileAppV2.Views;
 
 public partial class ResultsPage : ContentPage, ISearchBarEntry
 {
-	public ResultsPage()
-	{
-		InitializeComponent();
-	}
-
 	private DataTemplate CreateLookupsRecordTemplate()
 	{
 		return new DataTemplate(() =>

@@ -1,6 +1,5 @@
 using LookupsMobileAppV2.Controls;
 using LookupsMobileAppV2.Interfaces;
-using LookupsMobileAppV2.Helpers;
 using LookupsMobileAppV2.ViewModels;
 
 namespace LookupsMobileAppV2.Views;
@@ -13,27 +12,6 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
     private string twilioNumFound = "";
 
     public string SelectedRecordTwilioNum { get; set; }
-    #endregion
-
-    #region Constructor and dependency injection for the ResultsViewModel
-    public ResultsPage(ResultsViewModel resultsViewModel)
-    {
-        InitializeComponent();
-        SearchBarIsExpanded = false;
-        SelectedRecordTwilioNum = "";
-        BindingContext = resultsViewModel;
-    }
-    #endregion
-
-    #region LifeCycle Methods
-    protected override void OnAppearing()
-    {
-        Microsoft.Maui.FlowDirection cachedFlowDirection = Shell.Current.Items[0].FlowDirection;
-        
-        AppShell.StartPageUpdate(cachedFlowDirection);
-
-        base.OnAppearing();
-    }
     #endregion
 
     #region Results Template

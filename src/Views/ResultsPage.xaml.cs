@@ -1,8 +1,10 @@
+using LookupsMobileAppV2.Controls;
 using LookupsMobileAppV2.Interfaces;
 using LookupsMobileAppV2.ViewModels;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Controls.PlatformConfiguration.WindowsSpecific;
 using Microsoft.Maui.Graphics.Text;
+using Label = Microsoft.Maui.Controls.Label;
 
 namespace LookupsMobileAppV2.Views;
 
@@ -14,6 +16,9 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 		BindingContext = resultsViewModel;
 		this.resultsViewModel = resultsViewModel;
 		InitializeComponent();
+		SearchBarIsExpanded = false;
+		SelectedRecordTwilioNum = "";
+		AddItemTemplates();
 		clearBtn.IsVisible = searchBar.Text != String.Empty;
 	}
 
@@ -25,6 +30,10 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 
 	protected override void OnAppearing()
 	{
+		Microsoft.Maui.FlowDirection cachedFlowDirection = Shell.Current.FlowDirection;
+
+		AppShell.StartPageUpdate(cachedFlowDirection);
+
 		base.OnAppearing();
         resultsViewModel.RefreshSearchHistory();
 		searchBar.Unfocus();
@@ -103,5 +112,20 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 	private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
 	{
         clearBtn.IsVisible = searchBar.Text != String.Empty;
+	}
+
+	/// <summary>
+	/// Builds the record cards: their item templates, the card template and the list that shows them.
+	/// </summary>
+	private void AddItemTemplates()
+	{
+		Resources["lookupRecordItemsSelector"] = new LookupRecordItemsSelector
+		{
+			DataOnlyTemplate = CreateInCardItemTemplate(),
+			NameAndDataTemplate = new DataTemplate(new ItemTemplate().LoadDataTemplate)
+		};
+		Resources["resultsContent"] = CreateLookupsRecordTemplate();
+		recordsView.Content = (View)CreateResultsScrollTemplate().CreateContent();
+		searchHistoryList.ItemTemplate = CreateSearchEntryTemplate();
 	}
 }

@@ -1,5 +1,3 @@
-using LookupsMobileAppV2.Resources.FontAwesomeResource;
-using LookupsMobileAppV2.Utils;
 using LookupsMobileAppV2.ViewModels;
 
 namespace LookupsMobileAppV2.Views;
@@ -13,10 +11,6 @@ public partial class SettingsPage : ContentPage
 
     #region Constructors
 
-    public SettingsPage()
-    {           
-        InitializeComponent();  
-    }  
 
     #endregion
 

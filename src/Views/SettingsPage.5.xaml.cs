@@ -1,4 +1,3 @@
-using LookupsMobileAppV2.Helpers;
 using LookupsMobileAppV2.Models;
 using LookupsMobileAppV2.ViewModels;
 using System.Runtime.CompilerServices;

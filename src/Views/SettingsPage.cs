@@ -7,8 +7,10 @@ namespace LookupsMobileAppV2.Views;
 
 public partial class SettingsPage
 {
-    private sealed class SearchEntryTemplate
+    private sealed class SearchHistoryItemTemplate
     {
+        internal SettingsPage root;
+
         internal object LoadDataTemplate()
         {
             var label = new Label

@@ -6,6 +6,10 @@ public partial class SettingsPage : ContentPage
 {
     SettingsViewModel viewModel;
 
+    // Built by InitializeComponent
+    Picker countryPicker;
+    CollectionView searchHistory;
+
     public SettingsPage(SettingsViewModel vm)
     {
         BindingContext = vm;

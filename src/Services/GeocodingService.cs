@@ -1,0 +1,30 @@
+using System.Globalization;
+using System.Net.Http.Json;
+
+namespace LookupsMobileAppV2.Services
+{
+    /// <summary>
+    /// Asks the lookups service which country a coordinate lies in.
+    /// </summary>
+    public class GeocodingService
+    {
+        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+        /// <summary>
+        /// The country's ISO code, or null when the service does not know the place or can't be reached.
+        /// </summary>
+        public async Task<string> GetCountryFromCoordinates(double latitude, double longitude)
+        {
+            string query = string.Create(CultureInfo.InvariantCulture, $"api/geocode?lat={latitude}&lng={longitude}");
+            try
+            {
+                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(new Uri(WebService.BaseAddress, query));
+                return answer?.GetValueOrDefault("Country");
+            }
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
+            {
+                return null;
+            }
+        }
+    }
+}
