@@ -18,7 +18,7 @@ namespace LookupsMobileAppV2.Services
             string query = string.Create(CultureInfo.InvariantCulture, $"api/geocode?lat={latitude}&lng={longitude}");
             try
             {
-                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(new Uri(WebService.BaseAddress, query));
+                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(WebService.Address(query));
                 return answer?.GetValueOrDefault("Country");
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)

@@ -16,13 +16,24 @@ namespace LookupsMobileAppV2.Services
 
         public static Uri BaseAddress => new Uri(Preferences.Get(ApiPreference, "http://localhost:5080/"));
 
+        /// <summary>
+        /// The service's address; with no network the request fails as it would on the phone.
+        /// </summary>
+        internal static Uri Address(string relative)
+        {
+            if (Connectivity.Current.NetworkAccess == NetworkAccess.None)
+                throw new HttpRequestException("No network connection.");
+
+            return new Uri(BaseAddress, relative);
+        }
+
         public async Task<LookupsResponse> GetLookupInfo(string num, string val, string lat, string lng, string country)
         {
             string query = $"api/lookups?auth={Uri.EscapeDataString(num)}&val={Uri.EscapeDataString(val ?? "")}" +
                            $"&lat={Uri.EscapeDataString(lat ?? "")}&lng={Uri.EscapeDataString(lng ?? "")}&country={Uri.EscapeDataString(country ?? "")}";
             try
             {
-                return await client.GetFromJsonAsync<LookupsResponse>(new Uri(BaseAddress, query));
+                return await client.GetFromJsonAsync<LookupsResponse>(Address(query));
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
             {
@@ -35,7 +46,7 @@ namespace LookupsMobileAppV2.Services
             var body = new { Auth = num, Suggestion = suggestion, Name = name, Email = email, LastTransaction = lastTransaction, Country = country };
             try
             {
-                HttpResponseMessage response = await client.PostAsJsonAsync(new Uri(BaseAddress, "api/suggestions"), body);
+                HttpResponseMessage response = await client.PostAsJsonAsync(Address("api/suggestions"), body);
                 return await response.Content.ReadFromJsonAsync<SuggestionResponse>();
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
@@ -48,7 +59,7 @@ namespace LookupsMobileAppV2.Services
         {
             try
             {
-                return await client.GetFromJsonAsync<List<CountryRecord>>(new Uri(BaseAddress, "api/countries")) ?? [];
+                return await client.GetFromJsonAsync<List<CountryRecord>>(Address("api/countries")) ?? [];
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
             {
@@ -63,7 +74,7 @@ namespace LookupsMobileAppV2.Services
         {
             try
             {
-                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(new Uri(BaseAddress, $"api/appversion?platform={DeviceInfo.Platform}"));
+                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(Address($"api/appversion?platform={DeviceInfo.Platform}"));
                 return answer?.GetValueOrDefault("AppVersion");
             }
             catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)

@@ -37,6 +37,10 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             // Row 0 holds the label and row 1 the divider, so the label sits above the line.
             Grid.SetRow(dataLabel, 0);
             dataLabel.SetBinding(Label.TextProperty, nameof(Item.Data));
+            // No long-press gesture is served, so a double tap copies the text.
+            var copyGesture = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
+            copyGesture.Tapped += Label_LongPressed;
+            dataLabel.GestureRecognizers.Add(copyGesture);
 
             var line = new Line
             {
