@@ -16,15 +16,9 @@ namespace LookupsMobileAppV2.Services
         public async Task<string> GetCountryFromCoordinates(double latitude, double longitude)
         {
             string query = string.Create(CultureInfo.InvariantCulture, $"api/geocode?lat={latitude}&lng={longitude}");
-            try
-            {
-                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(WebService.Address(query));
-                return answer?.GetValueOrDefault("Country");
-            }
-            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-            {
-                return null;
-            }
+
+            var answer = await WebService.Call(() => client.GetFromJsonAsync<Dictionary<string, string>>(WebService.Address(query)), []);
+            return answer.GetValueOrDefault("Country");
         }
     }
 }

@@ -27,44 +27,43 @@ namespace LookupsMobileAppV2.Services
             return new Uri(BaseAddress, relative);
         }
 
-        public async Task<LookupsResponse> GetLookupInfo(string num, string val, string lat, string lng, string country)
+        /// <summary>
+        /// The service's answer, or the failed one when the service can't be reached or answers nothing readable.
+        /// </summary>
+        internal static async Task<T> Call<T>(Func<Task<T>> request, T failed)
+        {
+            try
+            {
+                return await request() ?? failed;
+            }
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
+            {
+                return failed;
+            }
+        }
+
+        public Task<LookupsResponse> GetLookupInfo(string num, string val, string lat, string lng, string country)
         {
             string query = $"api/lookups?auth={Uri.EscapeDataString(num)}&val={Uri.EscapeDataString(val ?? "")}" +
                            $"&lat={Uri.EscapeDataString(lat ?? "")}&lng={Uri.EscapeDataString(lng ?? "")}&country={Uri.EscapeDataString(country ?? "")}";
-            try
-            {
-                return await client.GetFromJsonAsync<LookupsResponse>(Address(query));
-            }
-            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-            {
-                return new LookupsResponse { TransmissionReference = NoServiceMessage };
-            }
+
+            return Call(() => client.GetFromJsonAsync<LookupsResponse>(Address(query)), new LookupsResponse { TransmissionReference = NoServiceMessage });
         }
 
-        public async Task<SuggestionResponse> PostSuggestion(string num, string suggestion, string name, string email, string lastTransaction, string country)
+        public Task<SuggestionResponse> PostSuggestion(string num, string suggestion, string name, string email, string lastTransaction, string country)
         {
             var body = new { Auth = num, Suggestion = suggestion, Name = name, Email = email, LastTransaction = lastTransaction, Country = country };
-            try
+
+            return Call(async () =>
             {
                 HttpResponseMessage response = await client.PostAsJsonAsync(Address("api/suggestions"), body);
                 return await response.Content.ReadFromJsonAsync<SuggestionResponse>();
-            }
-            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-            {
-                return new SuggestionResponse { TransmissionReference = NoServiceMessage };
-            }
+            }, new SuggestionResponse { TransmissionReference = NoServiceMessage });
         }
 
-        public async Task<List<CountryRecord>> GetCountries()
+        public Task<List<CountryRecord>> GetCountries()
         {
-            try
-            {
-                return await client.GetFromJsonAsync<List<CountryRecord>>(Address("api/countries")) ?? [];
-            }
-            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-            {
-                return [];
-            }
+            return Call(() => client.GetFromJsonAsync<List<CountryRecord>>(Address("api/countries")), []);
         }
 
         /// <summary>
@@ -72,15 +71,8 @@ namespace LookupsMobileAppV2.Services
         /// </summary>
         public async Task<string> GetStoreVersion()
         {
-            try
-            {
-                var answer = await client.GetFromJsonAsync<Dictionary<string, string>>(Address($"api/appversion?platform={DeviceInfo.Platform}"));
-                return answer?.GetValueOrDefault("AppVersion");
-            }
-            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-            {
-                return null;
-            }
+            var answer = await Call(() => client.GetFromJsonAsync<Dictionary<string, string>>(Address($"api/appversion?platform={DeviceInfo.Platform}")), []);
+            return answer.GetValueOrDefault("AppVersion");
         }
     }
 }
