@@ -107,7 +107,8 @@ namespace LookupsMobileAppV2.ViewModels
             searchHistoryService.AddEntry(query);
             RefreshSearchHistory();
 
-            await Shell.Current.GoToAsync($"ResultsPage?Val={HttpUtility.UrlEncode(query)}&Lat=&Lng=");
+            // Shell unescapes the query once and ResultsViewModel URL-decodes Val again, so it is encoded twice.
+            await Shell.Current.GoToAsync($"ResultsPage?Val={Uri.EscapeDataString(HttpUtility.UrlEncode(query))}&Lat=&Lng=");
         }
 
         [RelayCommand]

@@ -24,6 +24,15 @@ public class LookupsPageTests
     }
 
     [Fact]
+    public void AQueryReachesTheServiceAsTyped()
+    {
+        string output = PhoneRun.Run("type searchBar +1 555 201 3344", "screen", "back", "type searchBar a&b=c 100%", "screen");
+
+        Assert.Contains("Label: Results for: +1 555 201 3344\nButton: Share Results\nLabel: Phone Lookup", output);
+        Assert.Contains("Label#errorMessage: No results found for 'a&b=c 100%'.", output);
+    }
+
+    [Fact]
     public void SearchHistoryShowsOnFocusRunsAgainAndTheEntryClears()
     {
         string output = PhoneRun.Run("type searchBar 62704", "back", "type searchBar 192.0.2.45", "back", "tap searchBar", "screen", "tap 62704", "screen");
