@@ -64,6 +64,13 @@ public partial class LookupsPage : ContentPage, ISearchBarEntry
 		searchBar.Focus();
 	}
 
+	// Clearing the selection once the example's lookup has started lets the same example be chosen again.
+	private void Examples_SelectionChanged(object sender, SelectionChangedEventArgs e)
+	{
+		if (sender is CollectionView collectionView)
+			collectionView.SelectedItem = null;
+	}
+
 	private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
 	{
 		clearBtn.IsVisible = searchBar.Text != string.Empty;

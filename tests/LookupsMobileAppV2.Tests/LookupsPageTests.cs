@@ -5,11 +5,11 @@ public class LookupsPageTests
     [Fact]
     public void ExamplesAreListedAndChoosingOneRunsItsLookup()
     {
-        string output = PhoneRun.Run("screen", "tap Bluefin Analytics", "screen");
+        string output = PhoneRun.Run("screen", "tap Bluefin Analytics", "screen", "back", "tap Bluefin Analytics", "screen");
 
         Assert.Contains("    Label: Phone\n    Label: Who is calling? Find the name and address behind a number.\n    Label: (555) 201-3344", output);
         Assert.Contains("== Lookups Results ==", output);
-        Assert.Contains("Results for: Bluefin Analytics", output);
+        Assert.Equal(2, output.Split("Results for: Bluefin Analytics").Length - 1);
         Assert.Contains("Label: Company Lookup", output);
     }
 
