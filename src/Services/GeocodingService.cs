@@ -8,8 +8,6 @@ namespace LookupsMobileAppV2.Services
     /// </summary>
     public class GeocodingService
     {
-        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-
         /// <summary>
         /// The country's ISO code, or null when the service does not know the place or can't be reached.
         /// </summary>
@@ -17,7 +15,7 @@ namespace LookupsMobileAppV2.Services
         {
             string query = string.Create(CultureInfo.InvariantCulture, $"api/geocode?lat={latitude}&lng={longitude}");
 
-            var answer = await WebService.Call(() => client.GetFromJsonAsync<Dictionary<string, string>>(WebService.Address(query)), []);
+            var answer = await WebService.Call(() => WebService.client.GetFromJsonAsync<Dictionary<string, string>>(WebService.Address(query)), []);
             return answer.GetValueOrDefault("Country");
         }
     }

@@ -12,7 +12,7 @@ namespace LookupsMobileAppV2.Services
 
         private const string NoServiceMessage = "Unable to reach the Lookups service. Please check your connection and try again.";
 
-        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        internal static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         public static Uri BaseAddress => new Uri(Preferences.Get(ApiPreference, "http://localhost:5080/"));
 
@@ -21,7 +21,7 @@ namespace LookupsMobileAppV2.Services
         /// </summary>
         internal static Uri Address(string relative)
         {
-            if (Connectivity.Current.NetworkAccess == NetworkAccess.None)
+            if (!NetworkCheck.StatusWalk())
                 throw new HttpRequestException("No network connection.");
 
             return new Uri(BaseAddress, relative);
