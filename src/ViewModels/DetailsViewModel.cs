@@ -200,9 +200,9 @@ namespace LookupsMobileAppV2.ViewModels
                 string[] coords = mapInfo.Split(':');
 
                 // The checked coordinates are this item's own; a field that does not parse throws.
-                double latitude = double.Parse(coords[1]);
+                double latitude = double.Parse(coords[1], CultureInfo.InvariantCulture);
 
-                double longitude = double.Parse(coords[2]);
+                double longitude = double.Parse(coords[2], CultureInfo.InvariantCulture);
 
                 if (latitude >= -90 && latitude <= 90 && longitude >= -180 && longitude <= 180)
                 {

@@ -109,7 +109,7 @@ public partial class MapViewModel : BaseViewModel
     {
         if (Loc != null)
         {
-            await Shell.Current.GoToAsync($"ResultsPage?Val=&Lat={Loc.Latitude}&Lng={Loc.Longitude}", true);
+            await Shell.Current.GoToAsync(FormattableString.Invariant($"ResultsPage?Val=&Lat={Loc.Latitude}&Lng={Loc.Longitude}"), true);
         }
     }
 

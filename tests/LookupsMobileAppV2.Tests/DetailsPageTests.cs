@@ -33,7 +33,7 @@ public class DetailsPageTests
     [Fact]
     public void TheMapAppOpensAtTheTappedItemsPlaceAndABadPlaceSaysSo()
     {
-        Assert.Contains("[map] 45.517,-122.676 500 Harbor Blvd, Portland, OR 97201", OnCompanyDetails("tap View In Map App"));
+        Assert.Contains("[map] 45.517,-122.676 500 Harbor Blvd, Portland, OR 97201", PhoneRun.InGerman(() => OnCompanyDetails("tap View In Map App")));
 
         string output = PhoneRun.Run("type searchBar maplecraft.example", "tap View Website Details", "tap View In Map App");
 

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Globalization;
 using System.Net.Sockets;
 using Device;
 
@@ -28,6 +29,21 @@ public static class PhoneRun
             foreach (string action in actions)
                 phone.Do(action);
         });
+    }
+
+    /// <summary>Runs on a phone whose language writes numbers with a decimal comma, as German does.</summary>
+    public static string InGerman(Func<string> run)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            return run();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     /// <summary>Starts the app with these settings (besides the service's address and a current app version) and hands the phone on.</summary>

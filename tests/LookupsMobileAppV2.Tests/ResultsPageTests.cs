@@ -20,7 +20,7 @@ public class ResultsPageTests
     [Fact]
     public void ALocationLookupShowsTheNearbyRecordsWithoutTheSearchBar()
     {
-        string output = PhoneRun.RunWith(new() { ["LOOKUPS_LOCATION"] = "39.78,-89.65" }, "tap <icon:f5a0>", "tap Lookup Here", "screen");
+        string output = PhoneRun.InGerman(() => PhoneRun.RunWith(new() { ["LOOKUPS_LOCATION"] = "39.78,-89.65" }, "tap <icon:f5a0>", "tap Lookup Here", "screen"));
 
         string results = output[output.IndexOf("== Lookups Results ==")..];
         Assert.StartsWith("== Lookups Results ==\nLabel: Results near: 39.78, -89.65\nButton: Share Results\nLabel: Phone Lookup", results);
