@@ -79,9 +79,9 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             return;
         }
 
-        // Items are matched by Name, so with duplicate names the first match wins; -1 means the
-        // name is not in FilteredTable.
-        var i = FilteredTable.IndexOf(FilteredTable.FirstOrDefault(x => x.Name == label));
+        // Items are matched by Name, so with duplicate names the first match wins; i is the row in
+        // UnfilteredTable, read when the name is not in FilteredTable.
+        var i = UnfilteredTable.IndexOf(UnfilteredTable.FirstOrDefault(x => x.Name == label));
 
         // GridPageSetup always resets the card icon to unchecked, so the icon chosen below must be
         // set after this call or it is overwritten.
@@ -114,6 +114,8 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 
         if (filterCheck == -1)
         {
+            CurrentTableRow = i + 1;
+            InCard = UnfilteredTable[i].InCardBool;
             AnatomyName.Text = UnfilteredTable[i].Name;
             AnatomyInfo.Text = UnfilteredTable[i].Data;
 
@@ -128,7 +130,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         }
         else
         {
-            // Only this branch records the row; the back button resets it to -1.
+            // Both branches record the row; the back button resets it to -1.
             CurrentTableRow = filterCheck + 1;
             InCard = FilteredTable[filterCheck].InCardBool;
             AnatomyName.Text = FilteredTable[filterCheck].Name;
@@ -192,7 +194,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             UnfilteredTable[CurrentTableRow - 1].InCardBool = true;
 
             // Each Add raises CollectionChanged, which re-runs the list/no-results toggle.
-            foreach (Item ch in UnfilteredTable)
+            foreach (Item ch in UnfilteredTable.Except(FilteredTable))
             {
                 FilteredTable.Add(ch);
             }
@@ -203,7 +205,6 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         else
         {
             FilteredTable[i].InCardBool = true;
-            FilteredTable.Add(FilteredTable[i]);
             filteredData.Add(FilteredTable[i]);
         }
 

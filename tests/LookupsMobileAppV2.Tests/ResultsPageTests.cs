@@ -89,6 +89,14 @@ public class ResultsPageTests
             Environment.SetEnvironmentVariable("LOOKUPS_OFFLINE", "1");
             phone.Do("pick collectionView 0");
             phone.Do("tap CardButton");
+            phone.Do("answer Okay");
+            phone.Do("tap Back");
+            Environment.SetEnvironmentVariable("LOOKUPS_OFFLINE", null);
+            // Another list replaces the static filtered one; the page's items stay in the unfiltered table.
+            ResultsPage.UnfilteredTable = ResultsPage.FilteredTable;
+            ResultsPage.FilteredTable = new([ResultsPage.UnfilteredTable[1]]);
+            foreach (string action in new[] { "pick collectionView 1", "tap Back", "pick collectionView 0", "tap CardButton", "screen" })
+                phone.Do(action);
         });
 
         string[] screens = output.Split("== Lookups Results ==\n");
@@ -98,6 +106,10 @@ public class ResultsPageTests
         Assert.Contains("[alert] Please Choose Another Card Option! | This anatomy is already flagged for another type of card.", output);
         Assert.Contains("[alert] Added To Favorites! | The anatomical structure 'Heart' has been added to Favorites.", output);
         Assert.Contains("[alert] The app doesn't have access to the internet! | Check that you have connection to send a card!", output);
+        Assert.Contains("CollectionView#collectionView: 2 items", screens[4]);
+        Assert.Contains("Label#AnatomyName: Lung\nLabel#AnatomyInfo: Breathes", screens[5]);
+        Assert.Contains("Label#CardText: This anatomical structure has been added", screens[5]);
+        Assert.Equal(["Heart", "Lung"], ResultsPage.FilteredTable.Select(item => item.Name));
     }
 
     [Fact]
