@@ -7,7 +7,7 @@ namespace LookupsMobileAppV2.Views;
 public partial class DetailsPage : ContentPage, ISearchBarEntry
 {
     // state
-    private Item Item => (Item)BindingContext;
+    private Item Item => BindingContext as Item;
 
     /// <summary>
     /// Method that occurs when the value in the search bar item is changed.
@@ -15,6 +15,6 @@ public partial class DetailsPage : ContentPage, ISearchBarEntry
     private void HndlrFrSrchBrdEntry_TextChanged(object? sender, TextChangedEventArgs e)
     {
         // set state value
-        Item!.Data = e.NewTextValue;
+        Item?.Data = e.NewTextValue;
     }
 }
