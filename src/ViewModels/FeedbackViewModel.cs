@@ -73,15 +73,15 @@ public partial class FeedbackViewModel : BaseViewModel
             if (res.TransmissionResults.Contains("MS11"))
             {
                 await Shell.Current.DisplayAlert("Success", res.TransmissionReference + "!", "Ok");
+
+                NameText = "";
+                EmailText = "";
+                FeedbackText = "";
             }
             else
             {
                 await Shell.Current.DisplayAlert("", "Failed to submit feedback. " + res.TransmissionReference, "Ok");
             }
-
-            NameText = "";
-            EmailText = "";
-            FeedbackText = "";
         }
         else
         {

@@ -64,14 +64,14 @@ public partial class MapViewModel : BaseViewModel
             }
             else
             {
-                throw new Exception();
+                throw new Exception("Please connect to the Internet to use the Map.");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
             IsMapError = true;
             Loc = null;
-            MapErrorText = "Please connect to the Internet to use the Map.";
+            MapErrorText = ex.Message;
         }
         finally
         {
