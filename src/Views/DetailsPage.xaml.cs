@@ -1,3 +1,4 @@
+using LookupsMobileAppV2.Extensions;
 using LookupsMobileAppV2.Interfaces;
 using LookupsMobileAppV2.Models;
 using LookupsMobileAppV2.ViewModels;

@@ -4,6 +4,7 @@ using LookupsMobileAppV2.ViewModels;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Controls.PlatformConfiguration.WindowsSpecific;
 using Microsoft.Maui.Graphics.Text;
+using Microsoft.Extensions.DependencyInjection;
 using Label = Microsoft.Maui.Controls.Label;
 
 namespace LookupsMobileAppV2.Views;

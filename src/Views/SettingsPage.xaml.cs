@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using LookupsMobileAppV2.ViewModels;
 
 namespace LookupsMobileAppV2.Views;
