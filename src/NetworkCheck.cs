@@ -5,7 +5,7 @@ namespace LookupsMobileAppV2
     /// </summary>
     public static class NetworkCheck
     {
-        public static bool StatusWalk()
+        public static bool IsConnected()
         {
             return Connectivity.Current.NetworkAccess != NetworkAccess.None;
         }

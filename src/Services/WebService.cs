@@ -21,7 +21,7 @@ namespace LookupsMobileAppV2.Services
         /// </summary>
         internal static Uri Address(string relative)
         {
-            if (!NetworkCheck.StatusWalk())
+            if (!NetworkCheck.IsConnected())
                 throw new HttpRequestException("No network connection.");
 
             return new Uri(BaseAddress, relative);

@@ -87,7 +87,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         // set after this call or it is overwritten.
         GridPageSetup(label, i);
 
-        if (NetworkCheck.StatusWalk() == true)
+        if (NetworkCheck.IsConnected() == true)
         {
             if ((select.FirstOrDefault() as Item)?.InCardBool == true)
             {
@@ -176,7 +176,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
         }
 
         // Sending a card needs a connection, so nothing is marked while offline.
-        if (NetworkCheck.StatusWalk() != true)
+        if (NetworkCheck.IsConnected() != true)
         {
             await DisplayAlertAsync(
                 "The app doesn't have access to the internet!",
