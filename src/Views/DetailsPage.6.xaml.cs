@@ -12,7 +12,7 @@ public partial class DetailsPage : ContentPage, ISearchBarEntry
     /// <summary>
     /// Method that occurs when the value in the search bar item is changed.
     /// </summary>
-    private void HndlrFrSrchBrdEntry_TextChanged(object? sender, TextChangedEventArgs e)
+    private void SearchBarEntry_TextChanged(object? sender, TextChangedEventArgs e)
     {
         // set state value
         Item?.Data = e.NewTextValue;

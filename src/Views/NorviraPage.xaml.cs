@@ -5,14 +5,14 @@ namespace LookupsMobileAppV2.Views;
 public partial class NorviraPage : ContentPage
 {
     public bool pageHasLoaded = false;
-    private NorviraViewModel mvm;
+    private NorviraViewModel viewModel;
 
     public NorviraPage()
     {
         InitializeComponent();
 
-        mvm = new NorviraViewModel();
-        BindingContext = mvm;
+        viewModel = new NorviraViewModel();
+        BindingContext = viewModel;
     }
 
     protected override void OnAppearing()

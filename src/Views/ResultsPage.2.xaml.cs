@@ -47,18 +47,18 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
             data.SetDynamicResource(VisualElement.StyleProperty, "ItemLabelStyle");
             grid.Children.Add(data);
 
-            var line2mm = new Line();
-            line2mm.SetDynamicResource(VisualElement.StyleProperty, "LineTheme");
-            Grid.SetRow(line2mm, 1);
-            Grid.SetColumn(line2mm, 0);
-            Grid.SetColumnSpan(line2mm, 2);
-            line2mm.X1 = 0d;
+            var line = new Line();
+            line.SetDynamicResource(VisualElement.StyleProperty, "LineTheme");
+            Grid.SetRow(line, 1);
+            Grid.SetColumn(line, 0);
+            Grid.SetColumnSpan(line, 2);
+            line.X1 = 0d;
             // The line is horizontal (Y1 equals Y2) and always 200 units long, whatever width the
             // two columns span.
-            line2mm.X2 = 200d;
-            line2mm.Y1 = 0d;
-            line2mm.Y2 = 0d;
-            grid.Children.Add(line2mm);
+            line.X2 = 200d;
+            line.Y1 = 0d;
+            line.Y2 = 0d;
+            grid.Children.Add(line);
 
             stack.Children.Add(grid);
             return stack;
