@@ -61,13 +61,13 @@ namespace LookupsMobileAppV2.ViewModels
         [RelayCommand]
         public static async Task SendNewVersionNotice()
         {
-            string cancel = string.Empty;
+            string title = string.Empty;
 
             string ok = "Later";
 
             // DisplayAlert returns true for the accept button ("Later") and false for the cancel
             // button ("Update"), so only tapping Update opens the store.
-            if (!await Shell.Current.DisplayAlert(cancel, "A new update for this app is available.", ok, "Update"))
+            if (!await Shell.Current.DisplayAlert(title, "A new update for this app is available.", ok, "Update"))
             {
                 await GoToStore();
             }

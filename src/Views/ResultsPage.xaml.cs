@@ -31,9 +31,7 @@ public partial class ResultsPage : ContentPage, ISearchBarEntry
 
 	protected override void OnAppearing()
 	{
-		Microsoft.Maui.FlowDirection cachedFlowDirection = Shell.Current.FlowDirection;
-
-		AppShell.StartPageUpdate(cachedFlowDirection);
+		AppShell.StartPageUpdate(Shell.Current.FlowDirection);
 
 		base.OnAppearing();
         resultsViewModel.RefreshSearchHistory();
