@@ -42,17 +42,17 @@ namespace LookupsMobileAppV2.Services
             }
         }
 
-        public Task<LookupsResponse> GetLookupInfo(string num, string val, string lat, string lng, string country)
+        public Task<LookupsResponse> GetLookupInfo(string auth, string val, string lat, string lng, string country)
         {
-            string query = $"api/lookups?auth={Uri.EscapeDataString(num)}&val={Uri.EscapeDataString(val ?? "")}" +
+            string query = $"api/lookups?auth={Uri.EscapeDataString(auth)}&val={Uri.EscapeDataString(val ?? "")}" +
                            $"&lat={Uri.EscapeDataString(lat ?? "")}&lng={Uri.EscapeDataString(lng ?? "")}&country={Uri.EscapeDataString(country ?? "")}";
 
             return Call(() => client.GetFromJsonAsync<LookupsResponse>(Address(query)), new LookupsResponse { TransmissionReference = NoServiceMessage });
         }
 
-        public Task<SuggestionResponse> PostSuggestion(string num, string suggestion, string name, string email, string lastTransaction, string country)
+        public Task<SuggestionResponse> PostSuggestion(string auth, string suggestion, string name, string email, string lastTransaction, string country)
         {
-            var body = new { Auth = num, Suggestion = suggestion, Name = name, Email = email, LastTransaction = lastTransaction, Country = country };
+            var body = new { Auth = auth, Suggestion = suggestion, Name = name, Email = email, LastTransaction = lastTransaction, Country = country };
 
             return Call(async () =>
             {

@@ -213,12 +213,12 @@ namespace LookupsMobileAppV2.ViewModels
 
                 string countryIso = Preferences.Get("country", ""); // device-level country setting
 
-                string num = Cryptography.EncryptString(DateTime.UtcNow
+                string authToken = Cryptography.EncryptString(DateTime.UtcNow
                                                      .ToString(CultureInfo.CreateSpecificCulture("en-US")));
 
                 this.ResponseIsGood = false;
 
-                this.LookupsResp = await webService.GetLookupInfo(num, this.SearchText, this.Lat, this.Lng, countryIso);
+                this.LookupsResp = await webService.GetLookupInfo(authToken, this.SearchText, this.Lat, this.Lng, countryIso);
 
                 // successful API call
                 if (this.LookupsResp.TransmissionResults.Contains("MS10"))
