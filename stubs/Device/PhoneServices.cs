@@ -10,6 +10,7 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
+using LookupsMobileAppV2.Services;
 
 namespace Device;
 
@@ -45,7 +46,7 @@ static class PhoneServices
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.NonPublic | BindingFlags.Static)!
             .Invoke(null, [(Func<bool>)(() => !loop.IsDispatchRequired), (Action<Action>)loop.Enqueue]);
         // The service address is a setting of this machine, written where the app reads it.
-        preferences.Set("LookupsApi", Setting("LOOKUPS_API") ?? "http://127.0.0.1:5080/", null);
+        preferences.Set(WebService.ApiPreference, Setting("LOOKUPS_API") ?? "http://127.0.0.1:5080/", null);
     }
 
     static void Set(Type holder, string setter, object implementation) =>
